@@ -48,9 +48,10 @@ namespace Update
                 {
                     string name = Path.GetFileName(folder);
                     string dest = Path.Combine(destFolder, name);
-                    // The recursive result is ignored here because a nested failure is already
-                    // reported by its own catch and returns -1 there.
-                    Copy(folder, dest);//构建目标路径,递归复制文件
+                    if (Copy(folder, dest) != 1)//构建目标路径,递归复制文件
+                    {
+                        return -1;
+                    }
                 }
                 return 1;
             }
@@ -76,9 +77,7 @@ namespace Update
             string PathFilePath = SYSTEMDRIVE + "\\Program Files\\FastOSAPI\\Path.dat";
             if (File.Exists(PathFilePath))
             {
-                // The whole file text becomes the path, so a trailing newline in it would make the
-                // directory check below fail.
-                FastOSAPISetupPath = File.ReadAllText(PathFilePath);
+                FastOSAPISetupPath = File.ReadAllText(PathFilePath).Trim();
             }
             else
             {
@@ -143,7 +142,7 @@ namespace Update
             Console.WriteLine("正在更新FastOSAPIHttpModule...");
             Process process2 = new Process();
             process2.StartInfo.FileName = FastOSAPISetupPath + "\\WebSiteTools\\HttpModule\\ReInstall.bat";
-            process2.StartInfo.WorkingDirectory = FastOSAPISetupPath + "\\WebSiteTools\\HttpModule\\";
+            process2.StartInfo.WorkingDirectory = FastOSAPISetupPath + "\\WebSiteTools\\HttpModule";
             process2.StartInfo.UseShellExecute = true;  //是否使用操作系统shell启动
             process2.StartInfo.CreateNoWindow = false; //显示dos窗口 
             // The "runas" verb needs UseShellExecute set to true and raises an elevation prompt;

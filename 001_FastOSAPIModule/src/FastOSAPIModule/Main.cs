@@ -37,6 +37,7 @@ namespace FastOSAPIModule
 
             _filter.Close();
             _filter.Dispose();
+            _filter = null;
         }
 
         public void Dispose()

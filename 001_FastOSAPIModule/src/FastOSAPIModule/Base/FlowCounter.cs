@@ -55,7 +55,7 @@ namespace FastOSAPIModule.Base
                 {
                     return;
                 }
-                FastOSAPIPath = System.IO.File.ReadAllText(txtpath);
+                FastOSAPIPath = System.IO.File.ReadAllText(txtpath).Trim();
                 if (string.IsNullOrEmpty(FastOSAPIPath))
                 {
                     return;

@@ -37,6 +37,10 @@ namespace FastOSAPIUtility.IO
 
                 byte[] byData = Encoding.Default.GetBytes(WriteStr);
                 FileStream myf = new FileStream(physicalUrl, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                if (wt == WriteType.覆写)
+                {
+                    myf.SetLength(0);
+                }
                 myf.Seek(0, SeekOrigin.End);
                 myf.Write(byData, 0, byData.Length);
                 myf.Close();
@@ -67,6 +71,10 @@ namespace FastOSAPIUtility.IO
 
                 byte[] byData = Encoding.Default.GetBytes(WriteStr);
                 FileStream myf = new FileStream(physicalUrl, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                if (wt == WriteType.覆写)
+                {
+                    myf.SetLength(0);
+                }
                 myf.Seek(0, SeekOrigin.End);
                 myf.Write(byData, 0, byData.Length);
                 myf.Close();
