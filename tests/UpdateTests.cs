@@ -36,7 +36,6 @@ namespace FastOSAPI.Tests
         {
             var service = Path.Combine(dir, "fastosapiservice");
             System.IO.File.Copy("/bin/sleep", service);
-            Process.Start("chmod", "+x \"" + service + "\"").WaitForExit();
             var running = Process.Start(service, "60");
 
             var output = Run();
