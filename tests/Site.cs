@@ -29,9 +29,9 @@ namespace FastOSAPI.Tests
             return Client.SendAsync(request).Result;
         }
 
-        public static int Served(string path, string referer = null, bool range = false)
+        public static int Served(string path, string referer = null)
         {
-            var response = Get(path, referer, range);
+            var response = Get(path, referer);
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             return response.Content.ReadAsByteArrayAsync().Result.Length;
         }

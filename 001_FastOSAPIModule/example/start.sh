@@ -6,7 +6,7 @@ set -eu
 here=$(cd "$(dirname "$0")" && pwd)
 root=$(cd "$here/../.." && pwd)
 run=$here/run
-dotnet build "$root/FastOSAPI.slnx" >/dev/null
+dotnet build "$root/FastOSAPI.slnx" -nologo -v q
 mkdir -p "$here/demo/wwwroot/bin" "$run/SystemDrive/Program Files/FastOSAPI"
 cp "$root"/001_FastOSAPIModule/src/*/bin/Debug/net48/FastOSAPI*.dll "$here/demo/wwwroot/bin/"
 [ -d "$run/FastOSAPI" ] || cp -r "$root/stubs/FastOSAPI" "$run/FastOSAPI"

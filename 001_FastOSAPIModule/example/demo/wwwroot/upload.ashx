@@ -1,6 +1,5 @@
 <%@ WebHandler Language="C#" Class="Upload" %>
 using System;
-using System.Collections.Generic;
 using System.Web;
 using FastOSAPIUtility.IO;
 
@@ -14,6 +13,6 @@ public class Upload : IHttpHandler
         var saved = File.UploadHttpFile("upload", DateTime.Now.ToString("yyyyMMddHHmmssfff"));
         Log.WriteTxtLog("upload: " + string.Join(",", saved));
         StaticCache.Set("LastUpload", saved);
-        context.Response.Write(string.Join("\n", StaticCache.GetActiveCache<List<string>>("LastUpload")));
+        context.Response.Write(string.Join("\n", saved));
     }
 }
