@@ -33,7 +33,7 @@ namespace FastOSAPIModule
             {
                 return;
             }
-            FlowCounter.Flow += _filter.Flow;
+            System.Threading.Interlocked.Add(ref FlowCounter.Flow, _filter.Flow);
 
             _filter.Close();
             _filter.Dispose();

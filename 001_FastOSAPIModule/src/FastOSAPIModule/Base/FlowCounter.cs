@@ -94,9 +94,7 @@ namespace FastOSAPIModule.Base
                 string szInfo = File.ReadAllText(savefile);
                 Int64 num1 = ToObj.GetInt64(szInfo);
 
-                num1 += Flow;
-
-                Flow = 0;
+                num1 += System.Threading.Interlocked.Exchange(ref Flow, 0);
 
                 byte[] byData = System.Text.Encoding.Default.GetBytes(num1.ToString());
                 FileStream myf = new FileStream(savefile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
