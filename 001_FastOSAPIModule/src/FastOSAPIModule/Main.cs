@@ -23,8 +23,8 @@ namespace FastOSAPIModule
             HttpApplication app = (HttpApplication)sender;
             HttpContext context = app.Context;
 
-            var orange=context.Request.Params["HTTP_RANGE"];
-            if (!string.IsNullOrEmpty(orange))
+            var range=context.Request.Params["HTTP_RANGE"];
+            if (!string.IsNullOrEmpty(range))
             {
                 _filter = null;
                 return;

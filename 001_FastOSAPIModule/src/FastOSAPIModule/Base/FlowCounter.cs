@@ -92,11 +92,11 @@ namespace FastOSAPIModule.Base
 
 
                 string szInfo = File.ReadAllText(savefile);
-                Int64 num1 = ToObj.GetInt64(szInfo);
+                Int64 monthFlow = ToObj.GetInt64(szInfo);
 
-                num1 += System.Threading.Interlocked.Exchange(ref Flow, 0);
+                monthFlow += System.Threading.Interlocked.Exchange(ref Flow, 0);
 
-                byte[] byData = System.Text.Encoding.Default.GetBytes(num1.ToString());
+                byte[] byData = System.Text.Encoding.Default.GetBytes(monthFlow.ToString());
                 FileStream myf = new FileStream(savefile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
                 myf.SetLength(0);
                 myf.Write(byData, 0, byData.Length);
