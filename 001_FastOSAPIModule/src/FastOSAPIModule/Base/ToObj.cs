@@ -71,7 +71,7 @@ namespace FastOSAPIModule.Base
                 {
                     return defaultValue;
                 }
-                return inputStr.ToString();
+                return inputStr;
         }
 
         public static  int GetInt32(string inputStr, int defaultValue = 0)

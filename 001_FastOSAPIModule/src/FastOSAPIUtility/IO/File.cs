@@ -103,7 +103,7 @@ namespace FastOSAPIUtility.IO
             {
                 //遍历请求中的文件列表
                 var file = files[i]; //请求中的文件对象
-                var contentType = file.ContentType.ToString(); //请求中文件的MIME类型
+                var contentType = file.ContentType; //请求中文件的MIME类型
                 if ((Array.IndexOf(allowTypes, contentType.Split('/')[0] + "/") >= 0) || (Array.IndexOf(allowTypes, contentType) >= 0))
                 {
 
